@@ -392,4 +392,18 @@ namespace LicenseManagementTool.Annotations
     /// </summary>
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Method)]
     public sealed class AspMvcViewAttribute : Attribute { }
+
+    /// <summary>
+    ///   Indicates that the marked symbol is used implicitly (e.g. via reflection or a container),
+    ///   so it is not marked as unused.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class UsedImplicitlyAttribute : Attribute { }
+
+    /// <summary>
+    ///   Indicates that the method is used to notify that a property value changed
+    ///   (the <see cref="System.ComponentModel.INotifyPropertyChanged"/> pattern).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute { }
 }

@@ -73,7 +73,7 @@ namespace LicenseManagementTool.ViewModel
             get
             {
                 // USB keys are anonymous.
-                return m_ParentViewModel.LicenseType != LicenseType.USB
+                return m_ParentViewModel.LicenseType != LicenseType.UsbKey
                     ? ProductName
                     : Resources.USBLicense;
             }

@@ -22,6 +22,42 @@ public partial class InnerShadowBorder : UserControl
 
     public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register(nameof(CornerRadius), typeof(double), typeof(InnerShadowBorder));
 
+    public double ShadowDepth
+    {
+        get => (double)GetValue(ShadowDepthProperty);
+        set => SetValue(ShadowDepthProperty, value);
+    }
+
+    public double ShadowBlurRadius
+    {
+        get => (double)GetValue(ShadowBlurRadiusProperty);
+        set => SetValue(ShadowBlurRadiusProperty, value);
+    }
+
+    public double ShadowDirection
+    {
+        get => (double)GetValue(ShadowDirectionProperty);
+        set => SetValue(ShadowDirectionProperty, value);
+    }
+
+    public Color ShadowColor
+    {
+        get => (Color)GetValue(ShadowColorProperty);
+        set => SetValue(ShadowColorProperty, value);
+    }
+
+    public double ShadowOpacity
+    {
+        get => (double)GetValue(ShadowOpacityProperty);
+        set => SetValue(ShadowOpacityProperty, value);
+    }
+
+    public double CornerRadius
+    {
+        get => (double)GetValue(CornerRadiusProperty);
+        set => SetValue(CornerRadiusProperty, value);
+    }
+
     /// <summary>
     /// These are local values, so attributes on an instance override them. BorderThickness 0
     /// removes the control's own border.
