@@ -82,7 +82,7 @@ namespace CommunicationServer.Protocols
             Disconnected?.Invoke(this, EventArgs.Empty);
         }
 
-        protected void FireError(Exception exception)
+        private void FireError(Exception exception)
         {
             Error?.Invoke(this, new ErrorEventArgs(exception));
         }
