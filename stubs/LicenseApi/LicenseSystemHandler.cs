@@ -103,7 +103,7 @@ namespace Neo.ApplicationFramework.License.Api
             xml.DocumentElement.SetAttribute(FingerprintAttribute, fingerprint);
             license = xml.OuterXml;
             File.Delete(KeyFile(keyId));
-            GetLicenseKeys();
+            UpdateListedKey(keyId);
             return LicenseResult.Success;
         }
 
@@ -137,8 +137,19 @@ namespace Neo.ApplicationFramework.License.Api
             key.RemoveAttribute(FingerprintAttribute);
             Directory.CreateDirectory(m_Folder);
             xml.Save(KeyFile(id));
-            GetLicenseKeys();
+            UpdateListedKey(id);
             return LicenseResult.Success;
+        }
+
+        /// <summary>
+        /// Brings a key already read up to date; a new one is read by the next GetLicenseKeys.
+        /// </summary>
+        private void UpdateListedKey(long id)
+        {
+            if (m_Keys.TryGetValue(id, out LicenseKeyInformation key))
+            {
+                UpdateState(key);
+            }
         }
 
         private void UpdateState(ILicenseKeyInformation key)
