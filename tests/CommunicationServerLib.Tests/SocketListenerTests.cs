@@ -153,11 +153,13 @@ namespace CommunicationServerLib.Tests
             Exception error = null;
             var errorRaised = new ManualResetEventSlim();
             Server.MessageReceiving += (s, e) => receiving = (string)e.obj;
-            Server.MessageReceived += (s, e) => received = e.transferObject;
+            var receivedRaised = new ManualResetEventSlim();
+            Server.MessageReceived += (s, e) => { received = e.transferObject; receivedRaised.Set(); };
             Server.Error += (s, e) => { error = e.exception; errorRaised.Set(); };
             Connect();
 
             Ask("Response", "TerminalInfo");
+            Wait(receivedRaised);
             Assert.Equal("command", receiving);
             Assert.Equal("TerminalInfo", received.Xml.DocumentElement.FirstChild.Attributes["type"].Value);
 

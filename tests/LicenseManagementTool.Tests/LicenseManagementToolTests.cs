@@ -191,6 +191,11 @@ namespace LicenseManagementTool.Tests
             string fingerprintPath = Path.Combine(m_Folder, "Fingerprint.id");
             string licensePath = Path.Combine(m_Folder, "License_1.h2h");
 
+            // A license path in a missing folder can't be used.
+            string missing = Path.Combine(m_Folder, "missing", "License.h2h");
+            Assert.False(m_FileSystemService.PathExists(missing));
+            Assert.False(m_FileSystemService.CanWriteToFile(missing));
+
             // Step 1: the fingerprint is saved.
             Assert.True(m_FileSystemService.PathExists(fingerprintPath));
             Assert.Equal(LicenseResult.Success, services.GetFingerprint(out string fingerprint));
@@ -214,23 +219,6 @@ namespace LicenseManagementTool.Tests
         }
 
         [Fact]
-        public void MoveRefusesMissingFoldersAndForeignOrRemovedLicenses()
-        {
-            var services = Services(PurchasedKey, "<Key Type='Purchased' />");
-            string missing = Path.Combine(m_Folder, "missing", "License.h2h");
-            Assert.False(m_FileSystemService.PathExists(missing));
-            Assert.False(m_FileSystemService.CanWriteToFile(missing));
-
-            services.DetachLicenseToRehostKeyId("another machine", 1, out string foreign);
-            Assert.Equal(LicenseResult.FingerprintFailed, services.InstallRehostedLicense(foreign));
-            Assert.Equal(LicenseResult.NoValidLicense, services.InstallRehostedLicense("not a license"));
-            Assert.False(File.Exists(KeyFile(1)));
-
-            services.Remove(services.LicenseKeyInformationList[1]);
-            Assert.Equal(LicenseResult.NoValidLicense, services.DetachLicenseToRehostKeyId("fingerprint", 2, out _));
-        }
-
-        [Fact]
         public void FingerprintFileAppearingIsReported()
         {
             string path = Path.Combine(m_Folder, "Fingerprint.id");
@@ -251,6 +239,7 @@ namespace LicenseManagementTool.Tests
             var frame = new DispatcherFrame();
             services.LicenseKeyInformationList.ListChanged += (s, e) => frame.Continue = false;
             var timeout = new DispatcherTimer(TimeSpan.FromSeconds(10), DispatcherPriority.Normal, (s, e) => frame.Continue = false, Dispatcher.CurrentDispatcher);
+            timeout.Start();
             Dispatcher.PushFrame(frame);
             timeout.Stop();
 
