@@ -29,8 +29,8 @@ namespace CommunicationServerLib
 
         public void Close()
         {
-            KillListener();
             KillThread();
+            KillListener();
         }
 
         void KillListener()
