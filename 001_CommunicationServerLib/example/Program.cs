@@ -28,7 +28,7 @@ namespace CommunicationServerLib.Example
                 return 1;
             }
 
-            using (var listener = new SocketListener())
+            using (var listener = new SocketListener { BackupFolder = args[0] })
             {
                 ITransferServerService server = listener;
                 server.Connected += (s, e) => Console.WriteLine("host: client connected");

@@ -27,6 +27,15 @@ namespace CommunicationServerLib
 
         protected ITransferServerService Server { get { return m_SocketServer; } }
 
+        /// <summary>
+        /// The folder whose files a file backup may send; none are sent while it is not set.
+        /// </summary>
+        public string BackupFolder
+        {
+            get { return m_SocketServer.BackupFolder; }
+            set { m_SocketServer.BackupFolder = value; }
+        }
+
         public void Close()
         {
             KillThread();
@@ -61,8 +70,10 @@ namespace CommunicationServerLib
                     m_SocketServer.ConnectionRequest(socket, m_Listener);
                 }
             }
-            catch (SocketException)
+            catch (SocketException ex)
             {
+                // A port in use or a failed accept reaches the host; Close stopping the listener does not.
+                if (m_Thread != null) m_SocketServer.FireError(ex);
             }
         }
 

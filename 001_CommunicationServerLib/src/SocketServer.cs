@@ -17,6 +17,8 @@ namespace CommunicationServerLib
             this.MessageReceived += new EventHandler<MessageEventArgs>(OnSocketServerMessageReceived);
         }
 
+        internal string BackupFolder { get; set; }
+
         private void OnSocketServerMessageReceived(object sender, MessageEventArgs e)
         {
             ITransferObject transferObject = e.transferObject;
@@ -57,8 +59,11 @@ namespace CommunicationServerLib
             var folderName = commandParser.GetCommandAttribute(CommandEnum.response.ToString(), "Folder");
             var fileName = commandParser.GetCommandAttribute(CommandEnum.response.ToString(),"Name");
 
-            string fullfilename = Path.Combine(folderName, fileName);
-            if (File.Exists(fullfilename))
+            // Folder and Name are taken inside BackupFolder: a file outside it is not found, and
+            // no file is while BackupFolder is not set.
+            string backupFolder = BackupFolder == null ? null : Path.GetFullPath(BackupFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string fullfilename = backupFolder == null ? null : Path.GetFullPath(Path.Combine(backupFolder, folderName, fileName));
+            if (fullfilename != null && fullfilename.StartsWith(backupFolder, StringComparison.OrdinalIgnoreCase) && File.Exists(fullfilename))
             {
                 responseMsg = new TransferMemoryStreamFile(fullfilename);
             }

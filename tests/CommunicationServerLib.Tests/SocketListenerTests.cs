@@ -115,16 +115,23 @@ namespace CommunicationServerLib.Tests
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "backup.txt"), "saved text");
+            m_Listener.BackupFolder = Path.Combine(folder, "served");
+            Directory.CreateDirectory(m_Listener.BackupFolder);
+            File.WriteAllText(Path.Combine(m_Listener.BackupFolder, "backup.txt"), "saved text");
             Connect();
 
-            var file = Assert.IsType<TransferMemoryStreamFile>(Ask("Response", "FileBackup", folder, "backup.txt"));
+            var file = Assert.IsType<TransferMemoryStreamFile>(Ask("Response", "FileBackup", m_Listener.BackupFolder, "backup.txt"));
             Assert.Null(file.Xml);
             Assert.Equal("backup.txt", file.FileName);
             Assert.Equal("saved text", Encoding.UTF8.GetString(file.Stream.ToArray()));
 
-            var missing = Ask("Response", "FileBackup", folder, "gone.txt");
+            var missing = Ask("Response", "FileBackup", m_Listener.BackupFolder, "gone.txt");
             Assert.Equal("File not found", missing.Xml.DocumentElement.GetAttribute("Error"));
             Assert.Equal("gone.txt", missing.Xml.DocumentElement.FirstChild.Attributes["Name"].Value);
+
+            // A file outside the backup folder is not sent.
+            var outside = Ask("Response", "FileBackup", folder, "backup.txt");
+            Assert.Equal("File not found", outside.Xml.DocumentElement.GetAttribute("Error"));
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace CommunicationServer.Protocols
             Disconnected?.Invoke(this, EventArgs.Empty);
         }
 
-        private void FireError(Exception exception)
+        internal void FireError(Exception exception)
         {
             Error?.Invoke(this, new ErrorEventArgs(exception));
         }

@@ -480,7 +480,7 @@ namespace LicenseManagementTool.ViewModel
 
         private void ExecuteApplyLicense()
         {
-            if (!m_FileSystemService.PathExists(FingerprintPath))
+            if (!m_FileSystemService.PathExists(LicensePath))
             {
                 m_GeneralStatusService.Set(LicenseResult.RegistrationFailed, Resources.LicenseResultGenerateLicenseFailedSincePathDoesNotExist);
                 return;

@@ -67,7 +67,9 @@ namespace LicenseManagementTool.ViewModel
             if (listChangedEventArgs.ListChangedType == ListChangedType.ItemAdded)
             {
                 ILicenseKeyInformation key = m_LicenseServices.LicenseKeyInformationList[listChangedEventArgs.NewIndex];
-                m_LicenseKeyViewModels.Add(new LicenseKeyViewModel(key, m_LicenseServices, m_FileSystemService, AdvancedUiService));
+                var keyViewModel = new LicenseKeyViewModel(key, m_LicenseServices, m_FileSystemService, AdvancedUiService);
+                keyViewModel.SetFilterString(m_FilterString);
+                m_LicenseKeyViewModels.Add(keyViewModel);
             }            
             FireEmptyListEvents();
         }
