@@ -14,7 +14,7 @@ namespace CommunicationServerLib
 
         internal SocketServer()
         {
-            this.MessageReceived += new EventHandler<MessageEventArgs>(OnSocketServerMessageReceived);
+            this.MessageReceived += OnSocketServerMessageReceived;
         }
 
         internal string BackupFolder { get; set; }
@@ -55,7 +55,6 @@ namespace CommunicationServerLib
 
         private ITransferObject GetFileBackupResponse(CommandParser commandParser)
         {
-            ITransferObject responseMsg;
             var folderName = commandParser.GetCommandAttribute(CommandEnum.response.ToString(), "Folder");
             var fileName = commandParser.GetCommandAttribute(CommandEnum.response.ToString(),"Name");
 
@@ -65,20 +64,18 @@ namespace CommunicationServerLib
             string fullfilename = backupFolder == null ? null : Path.GetFullPath(Path.Combine(backupFolder, folderName, fileName));
             if (fullfilename != null && fullfilename.StartsWith(backupFolder, StringComparison.OrdinalIgnoreCase) && File.Exists(fullfilename))
             {
-                responseMsg = new TransferMemoryStreamFile(fullfilename);
+                return new TransferMemoryStreamFile(fullfilename);
             }
             else
             {
                 commandParser.Error = "File not found";
                 return new Command(commandParser.GetCommandDocument());
             }
-            return responseMsg;
         }
 
         private static ITransferObject GetTerminalInfoResponse(CommandParser commandParser)
         {
-            ITransferObject responseMsg = new Command(commandParser.GetCommandDocument());
-            return responseMsg;
+            return new Command(commandParser.GetCommandDocument());
         }
 
         private void Execute(Socket clientSocket)

@@ -13,8 +13,8 @@ using Xunit;
 namespace CommunicationServerLib.Tests
 {
     /// <summary>
-    /// Jobs L1 to L6 through a real SocketListener on port 9999; one class, so they never run in
-    /// parallel.
+    /// The listener's jobs through a real SocketListener on port 9999; one class, so they never run
+    /// in parallel.
     /// </summary>
     public sealed class SocketListenerTests : IDisposable
     {

@@ -253,7 +253,7 @@ namespace LicenseManagementTool.ViewModel
         public override string ToString()
         {
             // Example output: "42(Purchased)".
-            return $"{LicenseKeyId}({LicenseType.ToString()})";
+            return $"{LicenseKeyId}({LicenseType})";
         }
     }
 }

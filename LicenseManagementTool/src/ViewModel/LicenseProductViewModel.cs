@@ -97,7 +97,7 @@ namespace LicenseManagementTool.ViewModel
 
         public bool Detachable => m_ProductInformation.Detachable;
 
-        public string FingerpintChange => m_ProductInformation.FingerprintChange;
+        public string FingerprintChange => m_ProductInformation.FingerprintChange;
         public IAdvancedUiService AdvancedUiService { get; }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -86,7 +86,7 @@ namespace LicenseManagementTool.ViewModel
 
         public void FireEmptyListEvents()
         {
-            FirePropertyChanged("AnyKeyIsMovable");
+            FirePropertyChanged(nameof(AnyKeyIsMovable));
         }
 
         private void FileSystemServiceOnLicensePathChanged(object sender, EventArgs eventArgs)
@@ -254,7 +254,7 @@ namespace LicenseManagementTool.ViewModel
 
                 m_SelectedLicense = value;
                 
-                FirePropertyChanged(nameof(SuggeestedLicenseFileName));
+                FirePropertyChanged(nameof(SuggestedLicenseFileName));
                 FirePropertyChanged();
 
                 SelectLicenseKeyCommand.RaiseCanExecuteChanged();
@@ -265,7 +265,7 @@ namespace LicenseManagementTool.ViewModel
         /// Example: for LicenseKeyId 42 this gives "License_42.h2h". With no selection it gives
         /// "License.h2h".
         /// </summary>
-        private string SuggeestedLicenseFileName
+        private string SuggestedLicenseFileName
         {
             get
             {
@@ -287,7 +287,6 @@ namespace LicenseManagementTool.ViewModel
             if (m_FileDialogService.OpenSaveFileDialog(DefaultFingerprintName, out var newPath))
             {
                 FingerprintPath = newPath;
-                return;
             }
         }
 
@@ -319,7 +318,7 @@ namespace LicenseManagementTool.ViewModel
                     // exception leaves the current step shown and reports failure.
                     ExecuteSetStep("2");
                 }
-                catch (Exception _)
+                catch (Exception)
                 {
                     m_GeneralStatusService.Set(LicenseResult.FingerprintFailed, Resources.LicenseResultFingerprintFailedExtended);
                 }
@@ -610,9 +609,9 @@ namespace LicenseManagementTool.ViewModel
         /// Each call builds a new control, so its view state is not kept when a step is revisited.
         /// The Step*IsChecked flags are only ever set to true here.
         /// </summary>
-        private void ExecuteSetStep(string i)
+        private void ExecuteSetStep(string step)
         {
-            ActiveStep = int.Parse(i);
+            ActiveStep = int.Parse(step);
 
             switch (ActiveStep)
             {

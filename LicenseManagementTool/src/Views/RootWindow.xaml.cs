@@ -82,10 +82,7 @@ public partial class RootWindow : IRootWindow
 
     private ILicenseSystemHandler GetLicenseSystemHandler()
     {
-        var licenseSystemHandlerFactory = new LicenseSystemFactory();
-        var licenseSystemHandler = licenseSystemHandlerFactory.Create();
-
-        return licenseSystemHandler;
+        return new LicenseSystemFactory().Create();
     }
     
     private IRootWindow GetThis()

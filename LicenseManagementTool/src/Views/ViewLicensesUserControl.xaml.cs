@@ -66,9 +66,7 @@ public partial class ViewLicensesUserControl : INotifyPropertyChanged
     public event PropertyChangedEventHandler PropertyChanged;
     public virtual void FirePropertyChanged(string propertyName)
     {
-        PropertyChangedEventHandler propertyChanged = PropertyChanged;
-        if (propertyChanged != null)
-            propertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 #pragma warning restore 1591
 
